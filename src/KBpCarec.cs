@@ -60,9 +60,10 @@ namespace KBpCarecBD
         }
 
         /// <summary>
-        /// Sends a delta to the server. On a lost connection or timeout it reconnects and retries
-        /// once. A fault or error in the retry is raised as a plain WCF exception, not a
-        /// COMException.
+        /// Sends a delta to the server. On a lost connection it reconnects and retries once; on a
+        /// timeout it reconnects and reports the inactivity message without sending the delta
+        /// again, as the server may already have applied it. A fault or error in the retry is raised
+        /// as a plain WCF exception, not a COMException.
         /// </summary>
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
@@ -99,18 +100,10 @@ namespace KBpCarecBD
                     return a;
                 }
             }
-            catch (System.TimeoutException)
+            catch (System.TimeoutException ex)
             {
                 InicializaServer();
-                object a = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (a == null)
-                {
-                    return System.DBNull.Value;
-                }
-                else
-                {
-                    return a;
-                }
+                throw new COMException(ex.GetType().FullName + this.Message);
             }
             catch (Exception ex)
             {
@@ -539,8 +532,9 @@ namespace KBpCarecBD
         }
 
         /// <summary>
-        /// It reconnects and runs the SQL once more on a lost connection or timeout. Failures in
-        /// the retry escape without being wrapped.
+        /// It reconnects and runs the SQL once more on a lost connection. On a timeout it reconnects
+        /// and reports the inactivity message without running the SQL again, as the server may
+        /// already have run it. Failures in the retry escape without being wrapped.
         /// </summary>
         public int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)
         {
@@ -572,16 +566,10 @@ namespace KBpCarecBD
                 return a_;
                 
             }
-            catch (System.TimeoutException)
+            catch (System.TimeoutException ex)
             {
                 InicializaServer();
-                object[] p_data_in_;
-                p_data_in_ = (object[])pDataIN;
-                object[] p_data_out_;
-                int a_;
-                a_ = com.EjecutarSQL(p_data_in_, out  p_data_out_, out  pStError);
-                pDataOUT = (object)p_data_out_;
-                return a_;
+                throw new COMException(ex.GetType().FullName + "  " + this.Message);
             }
             catch (Exception ex)
             {

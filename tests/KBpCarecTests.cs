@@ -88,6 +88,10 @@ public class KBpCarecTests : IDisposable
         LoggedIn();
         Assert.Equal(DBNull.Value, Store("clientes", new byte[] { 1, 2, 3 }));
         Assert.Equal(new byte[] { 1, 2, 3 }, Fetch("clientes"));
+        Restart();
+        COMException ex = Assert.Throws<COMException>(() => Store("clientes", new byte[] { 4 }));
+        Assert.EndsWith("ingrese nuevamente", ex.Message);
+        Assert.Equal(new byte[] { 1, 2, 3 }, Fetch("clientes"));
     }
 
     [Fact]
@@ -186,6 +190,7 @@ public class KBpCarecTests : IDisposable
         Restart();
         object dataOut;
         string error;
+        Assert.Throws<COMException>(() => client.EjecutarSQL(new object[] { "select 2" }, out dataOut, out error));
         Assert.Equal(0, client.EjecutarSQL(new object[] { "select 2" }, out dataOut, out error));
         Assert.Equal(new object[] { "select 2" }, (object[])dataOut);
     }
