@@ -317,13 +317,17 @@ namespace KBpCarecBD
 
         /// <summary>
         /// Stores the endpoint values for reconnects and replaces the channel. Any earlier channel
-        /// is dropped without being closed.
+        /// is aborted first, as on a reconnect it may be faulted.
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
             g_valueA = valueA;
             g_valueB = valueB;
 
+            if (com != null)
+            {
+                ((IClientChannel)com).Abort();
+            }
             com = new ServiceWrapper<IKBpCarecWCF>(valueA, valueB).Channel;
         }
         /// <summary>
