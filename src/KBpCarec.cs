@@ -32,11 +32,11 @@ namespace KBpCarecBD
         private object g_data_in, g_data_out;
         private string g_Txterror;
         /// <summary>
-        /// The two Set_Appserver arguments are kept so a reconnect can rebuild the channel with the
-        /// same values.
+        /// The two Set_Appserver arguments, host and port, are kept so a reconnect can rebuild the
+        /// channel with the same values.
         /// </summary>
-        private string g_valueA;
-        private string g_valueB;
+        private string g_host;
+        private string g_port;
 
         public KBpCarec()
         {
@@ -49,7 +49,7 @@ namespace KBpCarecBD
         /// </summary>
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_host, g_port);
 
             // ProgramLogin returns 0 on a communication error or timeout, so a failed reconnect
             // does not throw here; the retried call that follows fails instead.
@@ -321,8 +321,8 @@ namespace KBpCarecBD
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_host = valueA;
+            g_port = valueB;
 
             if (com != null)
             {
