@@ -129,7 +129,7 @@ namespace KBpCarecBD
 
             // The WCF contract takes object[], so a single value is wrapped. For example, DBNull
             // becomes the array { "" }.
-            if (Params is object[] && !(Params is System.DBNull))
+            if (Params is object[])
             {
                 pData = (object[])Params;
             }
@@ -464,9 +464,9 @@ namespace KBpCarecBD
             try
             {
                 object[] p_arr_pro = (object[])pArrPrograma;
-                object[] p_a = null;
-                com.BuscarPathProgramaArreglo(p_arr_pro, pStParams, pStTipUsua, pStCodUsua, out p_a);
-                pDataOUT = (object)p_a;
+                object[] p_data_out;
+                com.BuscarPathProgramaArreglo(p_arr_pro, pStParams, pStTipUsua, pStCodUsua, out p_data_out);
+                pDataOUT = p_data_out;
             }
             catch (System.ServiceModel.FaultException ex)
             {
@@ -490,8 +490,7 @@ namespace KBpCarecBD
             try
             {
                 object[] pData = (object[])pDataIN;
-                int a = com.GenerarRMT(pData);
-                return a;
+                return com.GenerarRMT(pData);
             }
             catch (System.ServiceModel.FaultException ex)
             {
@@ -549,7 +548,7 @@ namespace KBpCarecBD
             {
                 p_data_in = (object[])pDataIN;
                 a = com.EjecutarSQL(p_data_in, out  p_data_out, out  pStError);
-                pDataOUT = (object)p_data_out;
+                pDataOUT = p_data_out;
                 return a;
             }
             catch (System.ServiceModel.FaultException ex)
@@ -557,18 +556,13 @@ namespace KBpCarecBD
                 throw new COMException(ex.Message);
             }
             catch (System.ServiceModel.CommunicationException)
-            {                
-                InicializaServer();                
-                object[] p_data_in_;                
-                // The input is cast again because the first cast is inside the try, so this
-                // statement is only reached after that cast succeeded.
-                p_data_in_ =(object[]) pDataIN;                
-                object[] p_data_out_;
-                int a_;
-                a_ = com.EjecutarSQL(p_data_in_, out  p_data_out_, out  pStError);
-                pDataOUT = (object)p_data_out_;
-                return a_;
-                
+            {
+                InicializaServer();
+                // The compiler does not count the cast in the try as done here, so it is made again.
+                p_data_in = (object[])pDataIN;
+                a = com.EjecutarSQL(p_data_in, out  p_data_out, out  pStError);
+                pDataOUT = p_data_out;
+                return a;
             }
             catch (System.TimeoutException ex)
             {
@@ -600,7 +594,7 @@ namespace KBpCarecBD
                 }
                 else
                 {
-                    ((IClientChannel)(com)).Close();
+                    ((IClientChannel)com).Close();
                 }
             }
         }
