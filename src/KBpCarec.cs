@@ -385,9 +385,9 @@ namespace KBpCarecBD
             }
             try
             {
-                object[] pDataOut;
-                int a = com.Generic(pData, out  pDataOut);
-                pDataOUT = pDataOut;
+                object[] p_data_out;
+                int a = com.Generic(pData, out  p_data_out);
+                pDataOUT = p_data_out;
                 return a;
             }
             catch (System.ServiceModel.FaultException ex)
